@@ -3,6 +3,21 @@ using Newtonsoft.Json.Linq;
 namespace Common {
 	public class ColumnMeta {
 
+		public int Idx {
+			get;
+			set;
+		}
+
+		public string Name {
+			get;
+			set;
+		}
+
+		public string JavaType {
+			get;
+			set;
+		}
+
 		public string ColumnName {
 			get;
 			set;

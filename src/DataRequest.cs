@@ -382,8 +382,7 @@ namespace Common
 				var dr = table.Rows[0];
 				var columns = table.Columns;
 				var type = typeof(T);
-				// For scalar T only the first column of the first row is read. Plain bool is not
-				// in this list, so it takes the object-mapping path below.
+				// For scalar T only the first column of the first row is read.
 				if (type.Equals(typeof(string))
 					|| type.Equals(typeof(int))
 					|| type.Equals(typeof(int?))
@@ -393,6 +392,7 @@ namespace Common
 					|| type.Equals(typeof(long?))
 					|| type.Equals(typeof(decimal))
 					|| type.Equals(typeof(decimal?))
+					|| type.Equals(typeof(Boolean))
 					|| type.Equals(typeof(Boolean?)))
 				{
 					return (T)(dynamic)Common.Utils.Converter.Convert(dr[0], type);
@@ -411,10 +411,10 @@ namespace Common
 							var property = type.GetProperty(prop);
 							if (property != null)
 							{
-								// Convert.ChangeType throws for nullable properties and DBNull
-								// values. The catch turns those failures into an unset property
-								// instead of an error.
-								var value = Convert.ChangeType(dr[name], property.PropertyType);
+								// A value that can't be converted or set, such as DBNull for a
+								// non-nullable property, leaves the property unset instead of an
+								// error.
+								var value = Common.Utils.Converter.Convert(dr[name], property.PropertyType);
 								property.SetValue(tValue, value);
 							}
 						}
@@ -493,6 +493,7 @@ namespace Common
 							|| type.Equals(typeof(long?))
 							|| type.Equals(typeof(decimal))
 							|| type.Equals(typeof(decimal?))
+							|| type.Equals(typeof(Boolean))
 							|| type.Equals(typeof(Boolean?)))
 						{
 							list.Add(Common.Utils.Converter.Convert<T>(row[0]));
@@ -511,7 +512,7 @@ namespace Common
 									{
 										// meta.Idx is treated as 1-based, so column Idx 1 reads
 										// row[0].
-										var value = Convert.ChangeType(row[meta.Idx - 1], property.PropertyType);
+										var value = Common.Utils.Converter.Convert(row[meta.Idx - 1], property.PropertyType);
 										property.SetValue(tValue, value);
 									}
 								}

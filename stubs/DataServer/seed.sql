@@ -1,0 +1,13 @@
+CREATE TABLE employee (
+	id INTEGER PRIMARY KEY,
+	emp_name VARCHAR(50),
+	dept_no SMALLINT,
+	badge_no BIGINT,
+	salary DECIMAL(10,2),
+	hired_at TIMESTAMP,
+	manager_id INTEGER,
+	active BOOLEAN
+);
+INSERT INTO employee VALUES (1, 'Alice', 10, 9000000001, 5200.50, '2024-01-15 09:30:00', NULL, 1);
+INSERT INTO employee VALUES (2, 'Bob', 20, 9000000002, 4100.00, '2023-06-01 08:00:00', 1, 0);
+INSERT INTO employee VALUES (3, 'Carol', 10, 9000000003, 6100.25, '2022-03-20 10:15:00', 1, 1);
