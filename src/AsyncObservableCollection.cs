@@ -14,7 +14,7 @@ namespace Common
     {
         /// <summary>
         /// Captured once at construction, so an instance meant for WPF binding must be created on
-        /// the UI thread.
+        /// the UI thread. Created where there is none, it raises its notifications on the changing thread.
         /// </summary>
         private SynchronizationContext _synchronizationContext = SynchronizationContext.Current;
 
@@ -30,7 +30,7 @@ namespace Common
         {
             // From another context the event is posted and runs later, so handlers may see the
             // collection after further changes.
-            if (SynchronizationContext.Current == _synchronizationContext)
+            if (_synchronizationContext == null || SynchronizationContext.Current == _synchronizationContext)
             {
                 // Execute the CollectionChanged event on the current thread
                 RaiseCollectionChanged(e);
@@ -50,7 +50,7 @@ namespace Common
 
         protected override void OnPropertyChanged(PropertyChangedEventArgs e)
         {
-            if (SynchronizationContext.Current == _synchronizationContext)
+            if (_synchronizationContext == null || SynchronizationContext.Current == _synchronizationContext)
             {
                 // Execute the PropertyChanged event on the current thread
                 RaisePropertyChanged(e);

@@ -68,10 +68,12 @@ namespace Common
 				}
 				var httpResponse = httpWebRequest.GetResponse();
 				var stream2 = httpResponse.GetResponseStream();
-				var streamReader = new StreamReader(stream2);
-				var json = streamReader.ReadToEnd();
+				String json;
+				using (var streamReader = new StreamReader(stream2))
+				{
+					json = streamReader.ReadToEnd();
+				}
 				var result = JsonConvert.DeserializeObject<Result<JSONTable>>(json);
-				streamReader.Close();
 				// Any status other than "success" becomes an exception carrying the server
 				// message. A null message still throws, just with the default text.
 				if (result.Status == "success")
@@ -393,9 +395,13 @@ namespace Common
 					|| type.Equals(typeof(decimal))
 					|| type.Equals(typeof(decimal?))
 					|| type.Equals(typeof(Boolean))
-					|| type.Equals(typeof(Boolean?)))
+					|| type.Equals(typeof(Boolean?))
+					|| type.Equals(typeof(DateTime))
+					|| type.Equals(typeof(DateTime?))
+					|| type.Equals(typeof(double))
+					|| type.Equals(typeof(double?)))
 				{
-					return (T)(dynamic)Common.Utils.Converter.Convert(dr[0], type);
+					return Common.Utils.Converter.Convert<T>(dr[0]);
 				}
 				else
 				{
@@ -411,16 +417,15 @@ namespace Common
 							var property = type.GetProperty(prop);
 							if (property != null)
 							{
-								// A value that can't be converted or set, such as DBNull for a
-								// non-nullable property, leaves the property unset instead of an
-								// error.
+								// A NULL cell gives a non-nullable property its default; a value that
+								// can't be converted raises an error naming the column.
 								var value = Common.Utils.Converter.Convert(dr[name], property.PropertyType);
-								property.SetValue(tValue, value);
+								property.SetValue(tValue, value == DBNull.Value ? null : value);
 							}
 						}
-						catch (Exception)
+						catch (Exception ex)
 						{
-							continue;
+							throw new Exception($"Column {name}: {ex.Message}", ex);
 						}
 					}
 					return tValue;
@@ -471,10 +476,12 @@ namespace Common
 				}
 				var httpResponse = httpWebRequest.GetResponse();
 				var stream2 = httpResponse.GetResponseStream();
-				var streamReader = new StreamReader(stream2);
-				var json = streamReader.ReadToEnd();
+				String json;
+				using (var streamReader = new StreamReader(stream2))
+				{
+					json = streamReader.ReadToEnd();
+				}
 				var result = JsonConvert.DeserializeObject<Result<JSONTable>>(json);
-				streamReader.Close();
 				if (result.Status == "success")
 				{
 					var list = new List<T>();
@@ -494,7 +501,11 @@ namespace Common
 							|| type.Equals(typeof(decimal))
 							|| type.Equals(typeof(decimal?))
 							|| type.Equals(typeof(Boolean))
-							|| type.Equals(typeof(Boolean?)))
+							|| type.Equals(typeof(Boolean?))
+							|| type.Equals(typeof(DateTime))
+							|| type.Equals(typeof(DateTime?))
+							|| type.Equals(typeof(double))
+							|| type.Equals(typeof(double?)))
 						{
 							list.Add(Common.Utils.Converter.Convert<T>(row[0]));
 						}
@@ -513,12 +524,12 @@ namespace Common
 										// meta.Idx is treated as 1-based, so column Idx 1 reads
 										// row[0].
 										var value = Common.Utils.Converter.Convert(row[meta.Idx - 1], property.PropertyType);
-										property.SetValue(tValue, value);
+										property.SetValue(tValue, value == DBNull.Value ? null : value);
 									}
 								}
-								catch (Exception)
+								catch (Exception ex)
 								{
-									continue;
+									throw new Exception($"Column {name}: {ex.Message}", ex);
 								}
 							}
 							list.Add(tValue);

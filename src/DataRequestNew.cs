@@ -148,9 +148,10 @@ namespace Common
 			logbuilder.AppendLine("```");
 
 			string ret = string.Empty;
-			HttpWebRequest request = (HttpWebRequest)WebRequest.Create(SericeAddress + "/AuthService/login?account=" + HttpUtility.UrlEncode(Account) + "&password=" + HttpUtility.UrlEncode(Password));
+			// The account and password go in the form body, not in the URL, so no log keeps them.
+			HttpWebRequest request = (HttpWebRequest)WebRequest.Create(SericeAddress + "/AuthService/login");
 			request.Accept = "application/json";
-			request.ContentType = "application/json";
+			request.ContentType = "application/x-www-form-urlencoded";
 			request.Method = "POST";
 
 			request.KeepAlive = true;
@@ -158,6 +159,12 @@ namespace Common
 
 			try
 			{
+				byte[] postdatabyte = Encoding.UTF8.GetBytes("account=" + HttpUtility.UrlEncode(Account) + "&password=" + HttpUtility.UrlEncode(Password));
+				request.ContentLength = postdatabyte.Length;
+				using (Stream stream = request.GetRequestStream())
+				{
+					stream.Write(postdatabyte, 0, postdatabyte.Length);
+				}
 				// step -1 读取返回结果
 				HttpWebResponse response = (HttpWebResponse)request.GetResponse();
 				Stream resStream = response.GetResponseStream();

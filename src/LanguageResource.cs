@@ -65,7 +65,7 @@ namespace Common
                     var objArg = _resource[args[i]];
                     if (objArg == null)
                     {
-                        throw new ResourceReferenceKeyNotFoundException(_resource.Source.AbsoluteUri + ":" + key, key);
+                        throw new ResourceReferenceKeyNotFoundException(_resource.Source.AbsoluteUri + ":" + args[i], args[i]);
                     }
                     tmpArgs[i] = objArg.ToString();
                 }

@@ -57,5 +57,26 @@ namespace Common.Tests
 				SynchronizationContext.SetSynchronizationContext(previous);
 			}
 		}
+
+		[Fact]
+		public void WithoutACreatorContextNotificationsRunOnTheChangingThread()
+		{
+			var previous = SynchronizationContext.Current;
+			var raised = 0;
+			try
+			{
+				SynchronizationContext.SetSynchronizationContext(null);
+				var collection = new AsyncObservableCollection<int>();
+				collection.CollectionChanged += (sender, e) => raised++;
+
+				SynchronizationContext.SetSynchronizationContext(new QueueContext());
+				collection.Add(1);
+				Assert.Equal(1, raised);
+			}
+			finally
+			{
+				SynchronizationContext.SetSynchronizationContext(previous);
+			}
+		}
 	}
 }

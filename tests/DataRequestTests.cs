@@ -139,6 +139,9 @@ namespace Common.Tests
 			Assert.True(request.QueryOne<bool>("SELECT active FROM employee WHERE id = 1"));
 			Assert.False(request.QueryOne<bool>("SELECT active FROM employee WHERE id = 2"));
 			Assert.Null(request.QueryOne<int?>("SELECT manager_id FROM employee WHERE id = 1"));
+			Assert.Equal(0, request.QueryOne<int>("SELECT manager_id FROM employee WHERE id = 1"));
+			Assert.Equal(new DateTime(2023, 6, 1, 8, 0, 0), request.QueryOne<DateTime>("SELECT hired_at FROM employee WHERE id = 2"));
+			Assert.Equal(4100.0, request.QueryOne<double>("SELECT salary FROM employee WHERE id = 2"));
 		}
 
 		[Fact]
@@ -157,6 +160,16 @@ namespace Common.Tests
 		}
 
 		[Fact]
+		public void ObjectMappingRaisesACellThatCantBeConverted()
+		{
+			var sql = "SELECT 'abc' AS id, NULL AS dept_no";
+
+			Assert.Contains("id", Assert.Throws<Exception>(() => request.QueryOne<Employee>(sql)).Message);
+			Assert.Contains("id", Assert.Throws<Exception>(() => request.QueryList<Employee>(sql)).Message);
+			Assert.Equal(0, request.QueryOne<Employee>("SELECT NULL AS dept_no, 'X' AS emp_name").DeptNo);
+		}
+
+		[Fact]
 		public void QueryOneWithoutARowGivesDefault()
 		{
 			Assert.Equal(0, request.QueryOne<int>("SELECT id FROM employee WHERE id = 99"));
@@ -169,6 +182,8 @@ namespace Common.Tests
 			Assert.Equal(new[] { 9000000001L, 9000000003L }, request.QueryList<long>("SELECT badge_no FROM employee WHERE dept_no = ? ORDER BY id", new Object[] { 10 }));
 			Assert.Equal(new[] { true, false, true }, request.QueryList<bool>("SELECT active FROM employee ORDER BY id"));
 			Assert.Equal(new int?[] { null, 1 }, request.QueryList<int?>("SELECT manager_id FROM employee WHERE id < 3 ORDER BY id"));
+			Assert.Equal(new[] { new DateTime(2023, 6, 1, 8, 0, 0) }, request.QueryList<DateTime>("SELECT hired_at FROM employee WHERE id = 2"));
+			Assert.Equal(new[] { 4100.0 }, request.QueryList<double>("SELECT salary FROM employee WHERE id = 2"));
 		}
 
 		[Fact]

@@ -54,6 +54,11 @@ namespace Common.Converters
 			{
 				var dateTimeFormat = new DateTimeFormatInfo();
 				dateTimeFormat.FullDateTimePattern = string.IsNullOrWhiteSpace(parameter as string) ? DefaultFormat : parameter as string;
+				// A format given as the parameter is parsed exactly, so a day-first pattern keeps its order.
+				if (!string.IsNullOrWhiteSpace(parameter as string))
+				{
+					return DateTime.ParseExact(Convert.ToString(value), dateTimeFormat.FullDateTimePattern, dateTimeFormat);
+				}
 				return Convert.ToDateTime(value, dateTimeFormat);
 			}
 			catch (Exception)
