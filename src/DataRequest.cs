@@ -67,9 +67,8 @@ namespace Common
 					stream.Close();
 				}
 				var httpResponse = httpWebRequest.GetResponse();
-				var stream2 = httpResponse.GetResponseStream();
 				String json;
-				using (var streamReader = new StreamReader(stream2))
+				using (var streamReader = new StreamReader(httpResponse.GetResponseStream()))
 				{
 					json = streamReader.ReadToEnd();
 				}
@@ -79,8 +78,8 @@ namespace Common
 				if (result.Status == "success")
 				{
 					var table = new DataTable();
-					var jt_table = result.Data;
-					foreach (var meta in jt_table.ColumnMeta)
+					var jsonTable = result.Data;
+					foreach (var meta in jsonTable.ColumnMeta)
 					{
 						if (!strict)
 						{
@@ -126,14 +125,9 @@ namespace Common
 					{
 						table.Columns.AddRange(columns);
 					}
-					Object[][] data;
-					Object[] row;
-					DataRow dataRow;
-					data = jt_table.Data;
-					foreach (var value in data)
+					foreach (var row in jsonTable.Data)
 					{
-						row = value;
-						dataRow = table.NewRow();
+						var dataRow = table.NewRow();
 						// Only the leading row.Length columns are filled. Caller-supplied columns
 						// come after the server columns, so they stay DBNull unless a row carries
 						// more cells than the server declared.
@@ -290,8 +284,8 @@ namespace Common
 			if (result != null && result.Data != null) {
 
 				var table = new DataTable();
-				var jt_table = result.Data;
-				foreach (var col in jt_table.Columns)
+				var jsonTable = result.Data;
+				foreach (var col in jsonTable.Columns)
 				{
 					if (!strict)
 					{
@@ -322,14 +316,9 @@ namespace Common
 				{
 					table.Columns.AddRange(columns);
 				}
-				Object[][] data;
-				Object[] row;
-				DataRow dataRow;
-				data = jt_table.Rows;
-				foreach (var value in data)
+				foreach (var row in jsonTable.Rows)
 				{
-					row = value;
-					dataRow = table.NewRow();
+					var dataRow = table.NewRow();
 					for (int i = 0; i < row.Length; i++)
 					{
 						if (!strict)
@@ -370,8 +359,7 @@ namespace Common
 			{
 				return null;
 			}
-			Result<R> result = JsonConvert.DeserializeObject<Result<R>>(text);
-			return result;
+			return JsonConvert.DeserializeObject<Result<R>>(text);
 		}
 
 		public T QueryOne<T>(string sql, Object[] args = null)
@@ -475,9 +463,8 @@ namespace Common
 					stream.Close();
 				}
 				var httpResponse = httpWebRequest.GetResponse();
-				var stream2 = httpResponse.GetResponseStream();
 				String json;
-				using (var streamReader = new StreamReader(stream2))
+				using (var streamReader = new StreamReader(httpResponse.GetResponseStream()))
 				{
 					json = streamReader.ReadToEnd();
 				}
@@ -485,8 +472,8 @@ namespace Common
 				if (result.Status == "success")
 				{
 					var list = new List<T>();
-					var jt_table = result.Data;
-					foreach (var row in jt_table.Data)
+					var jsonTable = result.Data;
+					foreach (var row in jsonTable.Data)
 					{
 						// The type check runs once per row. The result is the same on every pass
 						// because T does not change.
@@ -512,7 +499,7 @@ namespace Common
 						else
 						{
 							var tValue = Activator.CreateInstance<T>();
-							foreach (var meta in jt_table.ColumnMeta)
+							foreach (var meta in jsonTable.ColumnMeta)
 							{
 								var name = meta.Name;
 								var prop = PropertyUtils.ToCamelCase(name);
@@ -590,7 +577,7 @@ namespace Common
 			if (!string.IsNullOrEmpty(json))
 			{
 				byte[] bytes = Encoding.UTF8.GetBytes(json);
-				httpWebRequest.ContentLength = (long)bytes.Length;
+				httpWebRequest.ContentLength = bytes.Length;
 				// Writing the body sits outside the try, so connection failures that happen while
 				// writing propagate to the caller instead of showing the message box.
 				using (Stream stream = httpWebRequest.GetRequestStream())
@@ -662,7 +649,7 @@ namespace Common
 			httpWebRequest.Timeout = timeout;
 			if (!string.IsNullOrEmpty(json)) {
 				byte[] bytes = Encoding.UTF8.GetBytes(json);
-				httpWebRequest.ContentLength = (long)bytes.Length;
+				httpWebRequest.ContentLength = bytes.Length;
 				using (Stream stream = httpWebRequest.GetRequestStream())
 				{
 					stream.Write(bytes, 0, bytes.Length);
@@ -709,8 +696,7 @@ namespace Common
 			{
 				text = "";
 			}
-			Result<T> result = JsonConvert.DeserializeObject<Result<T>>(text);
-			return result;
+			return JsonConvert.DeserializeObject<Result<T>>(text);
 		}
 
 		/// <summary>
@@ -742,7 +728,7 @@ namespace Common
 			httpWebRequest.Timeout = timeout;
 			httpWebRequest.ProtocolVersion = new Version(1, 1);
 			byte[] bytes = Encoding.UTF8.GetBytes(stringBuilder.ToString());
-			httpWebRequest.ContentLength = (long)bytes.Length;
+			httpWebRequest.ContentLength = bytes.Length;
 			using (System.IO.Stream stream = httpWebRequest.GetRequestStream())
 			{
 				stream.Write(bytes, 0, bytes.Length);
@@ -762,8 +748,7 @@ namespace Common
 			{
 				httpWebRequest.Abort();
 			}
-			Result<T> result = JsonConvert.DeserializeObject<Result<T>>(text);
-			return result;
+			return JsonConvert.DeserializeObject<Result<T>>(text);
 		}
 
 		
