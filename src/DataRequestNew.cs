@@ -28,25 +28,21 @@ namespace Common
 			{
 				return null;
 			}
-			var result = JsonConvert.DeserializeObject<Result<R>>(response);
-			return result;
+			return JsonConvert.DeserializeObject<Result<R>>(response);
 		}
 		private string Post(string url, string json, int timeout, bool printResponse)
 		{
-			
-			dynamic token;
-			ApplicationRuntime.Environment.TryGetValue("Token", out token );
+			string token;
 			if (string.IsNullOrEmpty(ApplicationRuntime.Token))
 			{
-				String token1 = DataRequestNew.GetToken(true);
-				ApplicationRuntime.Token = token1;
-				token = token1;
+				token = GetToken(true);
+				ApplicationRuntime.Token = token;
 			}
 			else
 			{
 				token = ApplicationRuntime.Token;
 			}
-			// step -2 开始请求
+			// 开始请求
 			DateTime beginTime = DateTime.Now;
 			StringBuilder logbuilder = new StringBuilder();
 			logbuilder.AppendLine();
@@ -80,7 +76,7 @@ namespace Common
 
 			try
 			{
-				// step -1 读取返回结果
+				// 读取返回结果
 				HttpWebResponse response = (HttpWebResponse)request.GetResponse();
 				Stream resStream = response.GetResponseStream();
 				using (StreamReader streamReader = new StreamReader(resStream, Encoding.UTF8))
@@ -102,12 +98,12 @@ namespace Common
 					logbuilder.AppendLine("```");
 				}
 
-				JObject rett = (JObject)JsonConvert.DeserializeObject(ret);
-				if ("error".Equals(rett["status"].ToString()) && "token无效".Equals(rett["message"].ToString()))
+				JObject responseObject = (JObject)JsonConvert.DeserializeObject(ret);
+				if ("error".Equals(responseObject["status"].ToString()) && "token无效".Equals(responseObject["message"].ToString()))
 				{
 					logbuilder.AppendLine("Token超期/不正确");
 					logbuilder.AppendLine("```");
-					logbuilder.AppendLine("提示:" + rett["message"].ToString());
+					logbuilder.AppendLine("提示:" + responseObject["message"].ToString());
 					logbuilder.AppendLine("```");
 					token = GetToken(true);
 					ApplicationRuntime.Token = token;
@@ -125,7 +121,7 @@ namespace Common
 			}
 			finally
 			{
-				// step 5 请求后默认打印日志
+				// 请求后默认打印日志
 				TimeSpan timeSpan = System.DateTime.Now.Subtract(beginTime).Duration();
 				logbuilder.AppendLine("总共耗时 " + timeSpan.ToString("mm\\分ss\\秒"));
 				Logger.Debug(logbuilder);
@@ -133,23 +129,23 @@ namespace Common
 		}
 		public static string GetToken(bool printResponse, int timeout = 3000000)
 		{
-			// step -2 开始请求
-			String SericeAddress = Application.Current.FindResource("ServiceControl.Url").ToString();
-			String Account = Application.Current.Properties["Account"].ToString();
-			String Password = Application.Current.Properties["Password"].ToString();
+			// 开始请求
+			String serviceAddress = Application.Current.FindResource("ServiceControl.Url").ToString();
+			String account = Application.Current.Properties["Account"].ToString();
+			String password = Application.Current.Properties["Password"].ToString();
 			DateTime beginTime = DateTime.Now;
 			StringBuilder logbuilder = new StringBuilder();
 			logbuilder.AppendLine();
 			logbuilder.AppendLine("---");
 			logbuilder.AppendLine("**POST " + beginTime.ToString("yyyy\\-MM\\-dd\\ HH\\:mm\\:ss") + "** ");
-			logbuilder.AppendLine("提交内容（URL：" + SericeAddress + "   超时设置：" + (timeout / 1000) + "秒）");
+			logbuilder.AppendLine("提交内容（URL：" + serviceAddress + "   超时设置：" + (timeout / 1000) + "秒）");
 			logbuilder.AppendLine("```");
-			logbuilder.AppendLine(" 用户名" + Account);
+			logbuilder.AppendLine(" 用户名" + account);
 			logbuilder.AppendLine("```");
 
 			string ret = string.Empty;
 			// The account and password go in the form body, not in the URL, so no log keeps them.
-			HttpWebRequest request = (HttpWebRequest)WebRequest.Create(SericeAddress + "/AuthService/login");
+			HttpWebRequest request = (HttpWebRequest)WebRequest.Create(serviceAddress + "/AuthService/login");
 			request.Accept = "application/json";
 			request.ContentType = "application/x-www-form-urlencoded";
 			request.Method = "POST";
@@ -159,13 +155,13 @@ namespace Common
 
 			try
 			{
-				byte[] postdatabyte = Encoding.UTF8.GetBytes("account=" + HttpUtility.UrlEncode(Account) + "&password=" + HttpUtility.UrlEncode(Password));
+				byte[] postdatabyte = Encoding.UTF8.GetBytes("account=" + HttpUtility.UrlEncode(account) + "&password=" + HttpUtility.UrlEncode(password));
 				request.ContentLength = postdatabyte.Length;
 				using (Stream stream = request.GetRequestStream())
 				{
 					stream.Write(postdatabyte, 0, postdatabyte.Length);
 				}
-				// step -1 读取返回结果
+				// 读取返回结果
 				HttpWebResponse response = (HttpWebResponse)request.GetResponse();
 				Stream resStream = response.GetResponseStream();
 				using (StreamReader streamReader = new StreamReader(resStream, Encoding.UTF8))
@@ -194,7 +190,7 @@ namespace Common
 			}
 			finally
 			{
-				// step 5 请求后默认打印日志
+				// 请求后默认打印日志
 				TimeSpan timeSpan = System.DateTime.Now.Subtract(beginTime).Duration();
 				logbuilder.AppendLine("总共耗时 " + timeSpan.ToString("mm\\分ss\\秒"));
 				Logger.Debug(logbuilder);
@@ -210,8 +206,7 @@ namespace Common
 			{
 				response = "";
 			}
-			var r = JsonConvert.DeserializeObject<Result<T>>(response);
-			return r;
+			return JsonConvert.DeserializeObject<Result<T>>(response);
 		}
 	}
 }
