@@ -20,7 +20,7 @@ namespace Common {
         /// <param name="serviceProvider">应用上下文</param>
         /// <returns>对象</returns>
         public override object ProvideValue(IServiceProvider serviceProvider) {
-            return (object)this.ProvideValue();
+            return this.ProvideValue();
         }
         #endregion
     }

@@ -14,8 +14,7 @@ namespace Common
 		{
 			if (name.Contains("_"))
 			{
-				var r = CultureInfo.CurrentCulture.TextInfo.ToTitleCase(name.Replace("_", " ").ToLower()).Replace(" ", "");
-				return r;
+				return CultureInfo.CurrentCulture.TextInfo.ToTitleCase(name.Replace("_", " ").ToLower()).Replace(" ", "");
 			}
 			else
 			{

@@ -16,18 +16,18 @@ namespace Common {
         }
 
         private void StartCloseTimer(double time) {
-            DispatcherTimer tempTmer = new DispatcherTimer ();
-            tempTmer.Interval = TimeSpan.FromSeconds (time );
-            tempTmer.Tick += new EventHandler (TimerTick);
+            DispatcherTimer closeTimer = new DispatcherTimer ();
+            closeTimer.Interval = TimeSpan.FromSeconds (time );
+            closeTimer.Tick += new EventHandler (TimerTick);
 
             // 启动计时器
-            tempTmer.Start ();
+            closeTimer.Start ();
         }
         //当计时器倒计时结束时关闭窗口 
         void TimerTick (object sender , EventArgs e) {
-            DispatcherTimer tempTmer = (DispatcherTimer)sender;
-            tempTmer.Stop();
-            tempTmer.Tick -= TimerTick;
+            DispatcherTimer closeTimer = (DispatcherTimer)sender;
+            closeTimer.Stop();
+            closeTimer.Tick -= TimerTick;
             Close();
         }
 	}

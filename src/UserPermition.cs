@@ -9,12 +9,12 @@ namespace Common
 	{
 		public static Boolean HasPermition(String permitionCode)
 		{
-			var ss = System.Windows.Application.Current.Properties["Permission"] as String;
+			var permissionText = System.Windows.Application.Current.Properties["Permission"] as String;
 
-			var Permission = Regex.Split(ss, ",", RegexOptions.IgnoreCase).ToList();
-			foreach(String gene in Permission)
+			var permissions = Regex.Split(permissionText, ",", RegexOptions.IgnoreCase).ToList();
+			foreach(String permission in permissions)
 			{
-				if (permitionCode.Equals(gene))
+				if (permitionCode.Equals(permission))
 				{
 					return true;
 				}

@@ -27,8 +27,7 @@ namespace Common.Converters
 					var theTime = long.Parse(value.ToString());
 
 					var startTime = TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
-					var timeRsult = startTime.AddMilliseconds(theTime);
-					var time = timeRsult;
+					var time = startTime.AddMilliseconds(theTime);
 					if (time.Year == 1 && time.Month == 1 && time.Day == 1)
 					{
 						return null;
