@@ -373,21 +373,7 @@ namespace Common
 				var columns = table.Columns;
 				var type = typeof(T);
 				// For scalar T only the first column of the first row is read.
-				if (type.Equals(typeof(string))
-					|| type.Equals(typeof(int))
-					|| type.Equals(typeof(int?))
-					|| type.Equals(typeof(short))
-					|| type.Equals(typeof(short?))
-					|| type.Equals(typeof(long))
-					|| type.Equals(typeof(long?))
-					|| type.Equals(typeof(decimal))
-					|| type.Equals(typeof(decimal?))
-					|| type.Equals(typeof(Boolean))
-					|| type.Equals(typeof(Boolean?))
-					|| type.Equals(typeof(DateTime))
-					|| type.Equals(typeof(DateTime?))
-					|| type.Equals(typeof(double))
-					|| type.Equals(typeof(double?)))
+				if (IsScalar(type))
 				{
 					return Common.Utils.Converter.Convert<T>(dr[0]);
 				}
@@ -478,21 +464,7 @@ namespace Common
 						// The type check runs once per row. The result is the same on every pass
 						// because T does not change.
 						var type = typeof(T);
-						if (type.Equals(typeof(string))
-							|| type.Equals(typeof(int))
-							|| type.Equals(typeof(int?))
-							|| type.Equals(typeof(short))
-							|| type.Equals(typeof(short?))
-							|| type.Equals(typeof(long))
-							|| type.Equals(typeof(long?))
-							|| type.Equals(typeof(decimal))
-							|| type.Equals(typeof(decimal?))
-							|| type.Equals(typeof(Boolean))
-							|| type.Equals(typeof(Boolean?))
-							|| type.Equals(typeof(DateTime))
-							|| type.Equals(typeof(DateTime?))
-							|| type.Equals(typeof(double))
-							|| type.Equals(typeof(double?)))
+						if (IsScalar(type))
 						{
 							list.Add(Common.Utils.Converter.Convert<T>(row[0]));
 						}
@@ -749,6 +721,28 @@ namespace Common
 				httpWebRequest.Abort();
 			}
 			return JsonConvert.DeserializeObject<Result<T>>(text);
+		}
+
+		/// <summary>
+		/// A scalar T is read from the first cell of a row; any other T is filled property by property.
+		/// </summary>
+		private static Boolean IsScalar(Type type)
+		{
+			return type.Equals(typeof(string))
+				|| type.Equals(typeof(int))
+				|| type.Equals(typeof(int?))
+				|| type.Equals(typeof(short))
+				|| type.Equals(typeof(short?))
+				|| type.Equals(typeof(long))
+				|| type.Equals(typeof(long?))
+				|| type.Equals(typeof(decimal))
+				|| type.Equals(typeof(decimal?))
+				|| type.Equals(typeof(Boolean))
+				|| type.Equals(typeof(Boolean?))
+				|| type.Equals(typeof(DateTime))
+				|| type.Equals(typeof(DateTime?))
+				|| type.Equals(typeof(double))
+				|| type.Equals(typeof(double?));
 		}
 
 		
